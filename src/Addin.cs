@@ -34,7 +34,7 @@ namespace ZipStudio
 			{
 				// Returns _dte.DTE rather than _dte itself, so every call goes back through the
 				// root automation object.
-				return _dte.DTE;
+				return (EnvDTE._DTE)_dte.DTE;
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace ZipStudio
 				{
 					try
 					{
-						Data.Value(DN, (Solution as EnvDTE._Solution).Globals.get_VariableValue(Name).ToString());
+						Data.Value(DN, (Solution as EnvDTE._Solution).Globals[Name].ToString());
 						// Any stored variable that reads back means settings were saved before, so
 						// saving stays on by default.
 						SaveSettings = true;
@@ -155,7 +155,7 @@ namespace ZipStudio
 				if (SaveData == true)
 				{
 					Value = Data.Value(DN);
-					(Solution as EnvDTE._Solution).Globals.set_VariableValue(Name, Value);
+					(Solution as EnvDTE._Solution).Globals[Name] = Value;
 					(Solution as EnvDTE._Solution).Globals.set_VariablePersists(Name, SaveData);
 				}
 				else

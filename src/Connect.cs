@@ -37,12 +37,12 @@ namespace ZipStudio
 				// An empty context list makes the command's state come from QueryStatus alone.
 				object[] contextGUIDS = new object[] { };
 				Commands CS = applicationObject.Commands;
-				Microsoft.Office.Core._CommandBars VCB = applicationObject.CommandBars;
+				Microsoft.VisualStudio.CommandBars._CommandBars VCB = (Microsoft.VisualStudio.CommandBars._CommandBars)applicationObject.CommandBars;
 				// AddNamedCommand throws when the command already exists, and the menu lookup can
 				// fail; either leaves setup without error.
 				try
 				{
-					Microsoft.Office.Core.CommandBar VCBT = VCB["Tools"];
+					Microsoft.VisualStudio.CommandBars.CommandBar VCBT = VCB["Tools"];
 					// Registered as "ZipStudio"; the host prefixes the ProgId, which yields the
 					// full name held in cmdZipStudio.
 					Command ICT = CS.AddNamedCommand(addInInstance, "ZipStudio", "Add to Zip file..", "Adds selected items to Zip file", false, 100, ref contextGUIDS, (int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled);
