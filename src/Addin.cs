@@ -84,6 +84,8 @@ namespace ZipStudio
 				// Settings come from the form after the dialog closes, but the save flag is the
 				// one read from the solution before it opened.
 				bool SaveSolution = SaveSolutionData(DTE.Solution, ZFrm.Data, Data.SaveSettings);
+				// A form shown with ShowDialog is not disposed when it closes.
+				ZFrm.Dispose();
 				if (SaveSolution == true)
 				{
 					(DTE.Solution as EnvDTE._Solution).SaveAs((DTE.Solution as EnvDTE._Solution).FullName);
