@@ -35,7 +35,7 @@ namespace ZipStudio {
     /// </summary>
     private string[] _includeFilePaths = null;
     /// <summary>
-    /// Keyed by full path (directory + "\\" + file name); a key stays excluded across filter
+    /// Keyed by full path (directory + separator + file name); a key stays excluded across filter
     /// changes until Reset File List clears the table.
     /// </summary>
     private Hashtable _excludeItems = new Hashtable();
@@ -103,7 +103,7 @@ namespace ZipStudio {
         foreach (ListViewItem item in List.SelectedItems) {
           // Rebuilds the full path from the file name and directory columns so it matches the keys
           // in FilePaths; a key built any other way would never match and the file would reappear.
-          string path = item.SubItems[1].Text + "\\" + item.SubItems[0].Text;
+          string path = item.SubItems[1].Text + Path.DirectorySeparatorChar + item.SubItems[0].Text;
           ExcludeItems[path] = path;
         }
       }
@@ -126,9 +126,9 @@ namespace ZipStudio {
           if (include && ExcludeItems[filePath] == null) {
             string[] info = new string[3];
             // Removes the directory part. For example, "C:\\src\\a.cs" with directory "C:\\src"
-            // gives "\\a.cs", and the next line strips the leading backslash.
+            // gives "\\a.cs", and the next line strips the leading separator.
             info[0] = filePath.Replace(file.DirectoryName, "");
-            if (info[0].StartsWith("\\")) { info[0] = info[0].Substring(1); }
+            if (info[0].StartsWith(Path.DirectorySeparatorChar.ToString())) { info[0] = info[0].Substring(1); }
             info[1] = file.DirectoryName;
             // The column sorter parses this text back with DateTime.Parse, so the format must stay
             // parseable.
