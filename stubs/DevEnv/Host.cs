@@ -82,11 +82,11 @@ namespace DevEnv {
       ((IDTExtensibility2)_addIn).OnStartupComplete(ref _custom);
     }
 
-    public bool QueryStatus() {
+    public vsCommandStatus QueryStatus() {
       vsCommandStatus status = vsCommandStatus.vsCommandStatusUnsupported;
       object text = null;
       ((IDTCommandTarget)_addIn).QueryStatus(Command, vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref status, ref text);
-      return (status & vsCommandStatus.vsCommandStatusEnabled) != 0;
+      return status;
     }
 
     public bool Exec() {

@@ -22,7 +22,7 @@ namespace DevEnv {
         Console.WriteLine("The add-in registered no command.");
         return 1;
       }
-      Console.WriteLine(host.Command + (host.QueryStatus() ? " is enabled." : " is disabled."));
+      Console.WriteLine(host.Command + ((host.QueryStatus() & EnvDTE.vsCommandStatus.vsCommandStatusEnabled) != 0 ? " is enabled." : " is disabled."));
       host.Exec();
       host.Stop();
       Console.WriteLine(host.Dte.Solution.Saved ? "Solution saved." : "Solution not saved.");
