@@ -116,6 +116,13 @@ namespace ZipStudio.Tests {
         .First(b => b.Text.Replace("&", "") == text).PerformClick();
     }
 
+    /// <summary>The entry names of an archive, in its order.</summary>
+    public static string[] Entries(string zip) {
+      using (System.IO.Compression.ZipArchive archive = System.IO.Compression.ZipFile.OpenRead(zip)) {
+        return archive.Entries.Select(e => e.FullName).ToArray();
+      }
+    }
+
     /// <summary>The full paths listed in the dialog, in the list's order.</summary>
     public static string[] Listed(Form form) {
       return Find<ListView>(form, "lstFiles").Items.Cast<ListViewItem>().Select(i => Path.Combine(i.SubItems[1].Text, i.SubItems[0].Text)).ToArray();

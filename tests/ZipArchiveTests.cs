@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
@@ -25,9 +24,7 @@ namespace ZipStudio.Tests {
       string zip = Path.Combine(_root, "out.zip");
       string[] files = { "sln/App.sln", "sln/App/App.csproj", "other.txt" };
       new Zip.ZipArchive().CreateArchive(zip, Path.Combine(_root, "sln/App.sln"), files.Select(f => Path.Combine(_root, f)).ToArray(), relative);
-      using (System.IO.Compression.ZipArchive archive = ZipFile.OpenRead(zip)) {
-        return archive.Entries.Select(e => e.FullName).ToArray();
-      }
+      return Driver.Entries(zip);
     }
 
     [Fact]
