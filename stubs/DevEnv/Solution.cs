@@ -124,7 +124,7 @@ namespace DevEnv {
         foreach (XElement element in XDocument.Load(project.FullName).Descendants().Where(e => e.Parent != null && e.Parent.Name.LocalName == "ItemGroup")) {
           string include = (string)element.Attribute("Include");
           if (include != null && !element.Name.LocalName.EndsWith("Reference")) {
-            Add(project, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(project.FullName), include.Replace('\\', System.IO.Path.DirectorySeparatorChar)), null);
+            Add(project, System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(project.FullName), include.Replace('\\', System.IO.Path.DirectorySeparatorChar))), null);
           }
         }
       }
