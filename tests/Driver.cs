@@ -112,8 +112,7 @@ namespace ZipStudio.Tests {
 
     /// <summary>Clicks the button whose text is text, as on a message box.</summary>
     public static void Click(Form form, string text) {
-      form.Controls.OfType<Button>().Concat(form.Controls.OfType<Control>().SelectMany(c => c.Controls.OfType<Button>()))
-        .First(b => b.Text.Replace("&", "") == text).PerformClick();
+      form.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
     }
 
     /// <summary>The entry names of an archive, in its order.</summary>
