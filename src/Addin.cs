@@ -75,9 +75,8 @@ namespace ZipStudio
 				{
 					FileInfo F = new FileInfo((DTE.Solution as EnvDTE._Solution).FullName);
 					// Default archive path is the solution path with its extension swapped, e.g.
-					// C:\src\App.sln becomes C:\src\App.zip. Replace changes every occurrence of
-					// the extension text, not just the end.
-					Data.Value(ZipFormData.DataName.SZPath, F.FullName.Replace(F.Extension, ".zip"));
+					// C:\src\App.sln becomes C:\src\App.zip.
+					Data.Value(ZipFormData.DataName.SZPath, Path.ChangeExtension(F.FullName, ".zip"));
 				}
 				ZipForm ZFrm = new ZipForm(GetFilePaths(Files), Data);
 				ZFrm.ShowDialog();
@@ -306,9 +305,9 @@ namespace ZipStudio
 			string FN_Ext = Index > 0 ? FileName.Substring(Index + 1) : "";
 			Index = Project.UniqueName.LastIndexOf('.');
 			string PROJ_Ext = Index > 0 ? Project.UniqueName.Substring(Index + 1) : "";
-			// Fixes FullName when its extension differs from the one in UniqueName, e.g.
-			// "App.csproj.user" with UniqueName "App.csproj" gives "App.csproj.csproj" after
-			// Replace, since every "user" is replaced.
+			// Fixes FullName when its extension differs from the one in UniqueName: only the
+			// extension at its end is swapped, e.g. "C:\pp\App.pp" with UniqueName "App.csproj"
+			// gives "C:\pp\App.csproj".
 			if (FN_Ext != PROJ_Ext)
 			{
 				if (FN_Ext == "")
@@ -318,7 +317,7 @@ namespace ZipStudio
 				}
 				else
 				{
-					FileName = FileName.Replace(FN_Ext, PROJ_Ext);
+					FileName = FileName.Substring(0, FileName.Length - FN_Ext.Length) + PROJ_Ext;
 				}
 			}
 			return FileName;

@@ -42,6 +42,15 @@ namespace ZipStudio.Tests {
       Assert.Equal(new[] { "App/App.csproj", "App/Properties/AssemblyInfo.cs", "App/Program.cs" }.Select(Full).OrderBy(p => p), listed.OrderBy(p => p));
       Assert.Equal(ZipFormData.AppString("Title"), title);
       Assert.Equal(Full("Demo.zip"), zip);
+      // A project whose file Visual Studio names with another extension, one that is also in its
+      // folder's name: only the extension at the end is swapped for the unique name's.
+      DevEnv.Host host = Start("App");
+      host.Dte.Solution.All[0].FullName = Full("App/App.pp");
+      Exec(host, form => {
+        listed = Listed(form);
+        form.Close();
+      });
+      Assert.Contains(Full("App/App.csproj"), listed);
     }
 
     [Fact]
