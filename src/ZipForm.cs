@@ -103,7 +103,7 @@ namespace ZipStudio {
         foreach (ListViewItem item in List.SelectedItems) {
           // Rebuilds the full path from the file name and directory columns so it matches the keys
           // in FilePaths; a key built any other way would never match and the file would reappear.
-          string path = item.SubItems[1].Text + Path.DirectorySeparatorChar + item.SubItems[0].Text;
+          string path = Path.Combine(item.SubItems[1].Text, item.SubItems[0].Text);
           ExcludeItems[path] = path;
         }
       }
@@ -462,7 +462,7 @@ namespace ZipStudio {
       // Creates a new FileInfo because the earlier one cached the state from before the archive
       // was written.
       zipFile = new FileInfo(_data.Value(ZipFormData.DataName.SZPath));
-      if (zipFile.Exists) {
+      if (errorMessage == null && zipFile.Exists) {
         System.Windows.Forms.MessageBox.Show(this, "File '" + _data.Value(ZipFormData.DataName.SZPath) + "' created." , ZipFormData.AppString("Name") );
         if (chkOpenFile.Checked) {
           Process.Start(_data.Value(ZipFormData.DataName.SZPath));
@@ -538,16 +538,20 @@ namespace ZipStudio {
     }
 
     private void ZipForm_Load(object sender, System.EventArgs e) {
-      ToolTip toolTip = new ToolTip();
+      components = new System.ComponentModel.Container();
+      ToolTip toolTip = new ToolTip(components);
       this.SetToolTips(toolTip);
     }
 
     private void chkModifiedFiles_CheckedChanged(object sender, System.EventArgs e) {
+      // A filter change removes nothing: the selection would otherwise be excluded below.
+      lstFiles.SelectedItems.Clear();
       _includeFilePaths = SetFileGrid(lstFiles, _filePaths, chkModifiedFiles.Checked, _data.StartupTime, chkIncludeMisc.Checked, _excludeItems);
       UpdateFileDisplayStatus();
     }
 
     private void chkIncludeMisc_CheckedChanged(object sender, EventArgs e) {
+      lstFiles.SelectedItems.Clear();
       _includeFilePaths = SetFileGrid(lstFiles, _filePaths, chkModifiedFiles.Checked, _data.StartupTime, chkIncludeMisc.Checked, _excludeItems);
       UpdateFileDisplayStatus();
     }
@@ -561,6 +565,7 @@ namespace ZipStudio {
 
     private void btnResetList_Click(object sender, System.EventArgs e) {
       _excludeItems.Clear();
+      lstFiles.SelectedItems.Clear();
       _includeFilePaths = SetFileGrid(lstFiles, _filePaths, chkModifiedFiles.Checked, _data.StartupTime, chkIncludeMisc.Checked, _excludeItems);
       UpdateFileDisplayStatus();
     }

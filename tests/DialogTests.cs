@@ -57,6 +57,8 @@ namespace ZipStudio.Tests {
       string[] without = null, with = null;
       Exec(Start("notes.txt", "App/Program.cs"), form => {
         without = Names(form);
+        // A row selected while the filter changes stays listed.
+        Find<ListView>(form, "lstFiles").Items[0].Selected = true;
         Find<CheckBox>(form, "chkIncludeMisc").Checked = true;
         with = Names(form);
         form.Close();
