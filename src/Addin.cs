@@ -73,7 +73,7 @@ namespace ZipStudio
 				string SZPath = Data.Value(ZipFormData.DataName.SZPath);
 				if (SZPath == null || SZPath == "")
 				{
-					FileInfo F = new FileInfo((DTE.Solution as EnvDTE._Solution).FullName);
+					FileInfo F = new FileInfo(DTE.Solution.FullName);
 					// Default archive path is the solution path with its extension swapped, e.g.
 					// C:\src\App.sln becomes C:\src\App.zip.
 					Data.Value(ZipFormData.DataName.SZPath, Path.ChangeExtension(F.FullName, ".zip"));
@@ -87,7 +87,7 @@ namespace ZipStudio
 				ZFrm.Dispose();
 				if (SaveSolution == true)
 				{
-					(DTE.Solution as EnvDTE._Solution).SaveAs((DTE.Solution as EnvDTE._Solution).FullName);
+					DTE.Solution.SaveAs(DTE.Solution.FullName);
 				}
 				return true;
 			}
@@ -117,18 +117,18 @@ namespace ZipStudio
 		// Get zip form data, we store this as a global variable in the solution file.
 		private ZipFormData GetSolutionData(EnvDTE.Solution Solution, Hashtable Files)
 		{
-			ZipFormData Data = new ZipFormData((Solution as EnvDTE._Solution).FullName, StartupTime, Files);
+			ZipFormData Data = new ZipFormData(Solution.FullName, StartupTime, Files);
 			bool SaveSettings = false;
 			// Relies on DataName values running from 0 to Count-1 in order.
 			for (int i = 0; i < Data.Count; i++)
 			{
 				ZipFormData.DataName DN = (ZipFormData.DataName)i;
 				string Name = Data.Name(DN);
-				if ((Solution as EnvDTE._Solution).Globals.get_VariableExists(Name) == true)
+				if (Solution.Globals.get_VariableExists(Name) == true)
 				{
 					try
 					{
-						Data.Value(DN, (Solution as EnvDTE._Solution).Globals[Name].ToString());
+						Data.Value(DN, Solution.Globals[Name].ToString());
 						// Any stored variable that reads back means settings were saved before, so
 						// saving stays on by default.
 						SaveSettings = true;
@@ -152,19 +152,17 @@ namespace ZipStudio
 			{
 				ZipFormData.DataName DN = (ZipFormData.DataName)i;
 				string Name = Data.Name(DN);
-				string Value = null;
 				if (SaveData == true)
 				{
-					Value = Data.Value(DN);
-					(Solution as EnvDTE._Solution).Globals[Name] = Value;
-					(Solution as EnvDTE._Solution).Globals.set_VariablePersists(Name, SaveData);
+					Solution.Globals[Name] = Data.Value(DN);
+					Solution.Globals.set_VariablePersists(Name, SaveData);
 				}
 				else
 				{
-					if ((Solution as EnvDTE._Solution).Globals.get_VariableExists(Name) == true)
+					if (Solution.Globals.get_VariableExists(Name) == true)
 					{
 						Modified = true;
-						(Solution as EnvDTE._Solution).Globals.set_VariablePersists(Name, false);
+						Solution.Globals.set_VariablePersists(Name, false);
 					}
 				}
 			}
@@ -195,9 +193,9 @@ namespace ZipStudio
 			int Before = Files.Count;
 			AddFile(Files, Solution);
 			// Automation collections are 1-based, hence 1 to Count inclusive.
-			for (int i = 1; i <= ((Solution as EnvDTE._Solution).Projects.Count); i++)
+			for (int i = 1; i <= Solution.Projects.Count; i++)
 			{
-				EnvDTE.Project Project = (Solution as EnvDTE._Solution).Projects.Item(i);
+				EnvDTE.Project Project = Solution.Projects.Item(i);
 				GetProjectFiles(Files, Project);
 			}
 			return Files.Count - Before;

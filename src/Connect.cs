@@ -106,12 +106,12 @@ namespace ZipStudio
 				Addin A = new Addin(this.applicationObject);
 				if (A.Available() == true)
 				{
-					status = ((vsCommandStatus)vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled);
+					status = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
 				}
 				else
 				{
 					// Supported but not enabled leaves the menu entry visible but greyed out.
-					status = (vsCommandStatus)vsCommandStatus.vsCommandStatusSupported;
+					status = vsCommandStatus.vsCommandStatusSupported;
 				}
 			}
 		}
