@@ -1,4 +1,4 @@
-// File_      : ZipFormData.cs
+// File       : ZipFormData.cs
 // Library    : ZipStudio
 // Description: Data holder for an instance of the Zip object
 
@@ -35,7 +35,7 @@ namespace ZipStudio {
     /// Without the three-argument constructor these slots stay null, which is why the form checks
     /// for both null and empty.
     /// </summary>
-    private string[] _data = new string[3];
+    private string[] _data = new string[_numData];
     private DateTime _startup = DateTime.Now;
     private string _solutionFilePath = "";
     private bool _saveSettings = false;
