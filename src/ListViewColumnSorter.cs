@@ -1,4 +1,4 @@
-// File_      : ListViewColumnSorter.cs
+// File       : ListViewColumnSorter.cs
 // Library    : ZipStudio
 // Description: The implementation of the sorter of a list view.
 

@@ -1,4 +1,4 @@
-// File_      : ZipForm.cs
+// File       : ZipForm.cs
 // Library    : ZipStudio
 // Description: The main form for processing zip creation.
 

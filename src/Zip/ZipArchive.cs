@@ -1,4 +1,4 @@
-// File_      : ZipArchive.cs
+// File       : ZipArchive.cs
 // Library    : ZipStudio
 // Description: Writes the listed files to one zip archive.
 
