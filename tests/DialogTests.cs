@@ -8,7 +8,7 @@ using Xunit;
 namespace ZipStudio.Tests {
 
   /// <summary>
-  /// The dialog's jobs, J5 to J10, on the dialog as the command opens it.
+  /// The dialog's jobs, from sorting the list to creating the zip, on the dialog as the command opens it.
   /// </summary>
   public class DialogTests : Driver {
 

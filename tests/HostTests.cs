@@ -7,7 +7,7 @@ using Xunit;
 namespace ZipStudio.Tests {
 
   /// <summary>
-  /// The jobs reached through the host: J1, J2, J3, J4 and J12.
+  /// The jobs reached through the host: command setup and state, listing, nothing to zip and saved settings.
   /// </summary>
   public class HostTests : Driver {
 
